@@ -139,6 +139,17 @@ namespace MissingFiles.Tests {
             Assert.False(File.Exists(Path.Combine(_root, "B/big.bin")));
         }
 
+        [Fact]
+        public void FileCopyFailingPartwayLeavesNoDestination() {
+            File.WriteAllBytes(Path.Combine(_root, "A/big.bin"), new byte[200000]);
+            ObservableFileCopy copy = _bundle.GetFileCopyCommand("big.bin", _bundle.Directories[0], _bundle.Directories[1]);
+            copy.ProgressChanged += (sender, e) => { throw new IOException("failed"); };
+
+            Assert.Throws<IOException>(() => copy.Execute());
+
+            Assert.False(File.Exists(Path.Combine(_root, "B/big.bin")));
+        }
+
         private ObservableDirectoryCopy GetDirectoryCopyCommand(string relativePath, Models.Directory targetDirectory) {
             MergedDirectoryContents contents = _bundle.GetMergedDirectoryContents(relativePath, recursive: true);
             FileSystemEntry ownEntry = new DirectoryEntry(relativePath, new[] { _bundle.Directories[0] });

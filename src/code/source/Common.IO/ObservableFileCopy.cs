@@ -44,9 +44,18 @@ namespace MissingFiles.IO
             using (FileStream source = new FileStream(_sourceFilePath, FileMode.Open, FileAccess.Read))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(_destinationFilePath));
-                using (FileStream destination = new FileStream(_destinationFilePath, FileMode.CreateNew, FileAccess.Write))
+                FileStream destination = new FileStream(_destinationFilePath, FileMode.CreateNew, FileAccess.Write);
+                try
                 {
-                    CopyBlocks(source, destination);
+                    using (destination)
+                    {
+                        CopyBlocks(source, destination);
+                    }
+                }
+                catch
+                {
+                    File.Delete(_destinationFilePath);
+                    throw;
                 }
             }
 
