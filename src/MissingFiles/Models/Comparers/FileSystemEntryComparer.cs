@@ -11,7 +11,7 @@ namespace MissingFiles.Models.Comparers {
 
         public bool Equals(FileSystemEntry x, FileSystemEntry y) {
             int compareResult = Compare(x, y);
-            return (compareResult == 0);
+            return (compareResult == XAndYAreEqual);
         }
         public int GetHashCode(FileSystemEntry obj) {
             if ((obj == null) || (obj.RelativePath == null)) { return 0; }
